@@ -17,8 +17,9 @@ while ((line = Console.ReadLine()) != null)
 {
     string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
     Match repeat = Regex.Match(line, @"\bx(\d+)\b");
+    int times = repeat.Success ? int.Parse(repeat.Groups[1].Value) : 1;
     KeyCode key = words.Where(word => Enum.IsDefined(typeof(KeyCode), word)).Select(Enum.Parse<KeyCode>).FirstOrDefault();
-    for (int i = 0; i < (repeat.Success ? int.Parse(repeat.Groups[1].Value) : 1); i++)
+    for (int i = 0; i < times; i++)
     {
         ZInput.instance.KeyDown = key;
         player.Update();
