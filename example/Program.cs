@@ -1,5 +1,4 @@
-// Plays the host's part: loads the plug-in as BepInEx does, then runs frames of 0.1 s read from
-// standard input, one line a frame: a KeyCode name presses it, "move" and "run" are held, "xN" repeats.
+// Plays the host's part: loads the plug-in as BepInEx does, then runs a frame a line, as README.md says.
 using System;
 using System.Linq;
 using System.Reflection;
@@ -8,7 +7,7 @@ using ToggleSprint;
 using UnityEngine;
 
 typeof(Plugin).GetMethod("Awake", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new Plugin(), null);
-Player player = new Player();
+Player player = Player.m_localPlayer = new Player();
 player.Start();
 Time.deltaTime = 0.1f;
 int frame = 0;

@@ -97,8 +97,11 @@ namespace ToggleSprint
         private class Player_UpdateInput
         {
             private static float toggleTimer = 0f;
-            private static void Prefix()
+            private static void Prefix(Player __instance)
             {
+                // Every nearby player runs Update; only the local one reads the key.
+                if (__instance != Player.m_localPlayer)
+                    return;
                 if (ZInput.GetButtonDown("ToggleSprint"))
                 {
                     ToggleRun = !ToggleRun;
@@ -132,11 +135,11 @@ namespace ToggleSprint
                 // An empty key setting registers no button, so the toggle can never fire.
                 if ((string)ToggleSprintKey.Value != "")
                 {
-                    // The name must match a KeyCode member exactly, or Enum.Parse throws here.
-                    KeyCode keyCode = (KeyCode)Enum.Parse(typeof(KeyCode), (string)ToggleSprintKey.Value);
-
                     try
                     {
+                        // The name must match a KeyCode member exactly, or Enum.Parse throws here.
+                        KeyCode keyCode = (KeyCode)Enum.Parse(typeof(KeyCode), (string)ToggleSprintKey.Value);
+
                         // Player.Start can run more than once; exceptions from registering the
                         // button are swallowed.
                         ZInput.instance.AddButton("ToggleSprint", keyCode, 0f, 0f);

@@ -6,6 +6,7 @@ using UnityEngine;
 
 public class Player
 {
+    public static Player m_localPlayer;
     public float MaxStamina = 100f;
     public float Stamina = 100f;
     public bool Running;

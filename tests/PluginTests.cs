@@ -1,17 +1,16 @@
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using ToggleSprint;
 using UnityEngine;
 using Xunit;
 
 namespace ToggleSprint.Tests
 {
-    // The plug-in's state is static: its tests stay in one class, which xunit runs one at a time.
+    // The plug-in's state is static: its tests stay in one class, run one at a time.
     public class PluginTests
     {
         private const string ConfigFile = "BepInEx/config/Melrorix.ToggleSprint.cfg";
-        private readonly Player player = new Player();
+        private readonly Player player = Player.m_localPlayer = new Player();
 
         // Loads the plug-in once, as the loader does, in a temp folder whose config file holds NexusID = 7.
         static PluginTests()
@@ -67,9 +66,12 @@ namespace ToggleSprint.Tests
             Frames(1, KeyCode.CapsLock);
             Assert.False(Plugin.ToggleRun);
             Frames(1, KeyCode.Tab);
+            new Player().Update();
             Assert.True(Plugin.ToggleRun);
 
             ZInput.instance = new ZInput();
+            Plugin.ToggleSprintKey.Value = "capslock";
+            player.Start();
             Plugin.ToggleSprintKey.Value = "";
             player.Start();
             Frames(1, KeyCode.CapsLock);
