@@ -50,7 +50,7 @@ namespace ToggleSprint
         /// Runs before SetControls so the run flag passed in can be forced on by the toggle.
         /// </summary>
         [HarmonyPatch(typeof(Player), "SetControls")]
-        private class Player_PatchHoldAttack
+        private class Player_SetControls
         {
             private static void Prefix(Player __instance, ref bool run, Vector3 movedir)
             {
