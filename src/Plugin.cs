@@ -58,7 +58,7 @@ namespace ToggleSprint
                 // toggle, while standing still clears it only when NotMovingToggle is on.
                 if (NotMovingToggle.Value && movedir == Vector3.zero || run)
                 {
-                    Plugin.ToggleRun = false;
+                    ToggleRun = false;
                 }
 
                 if (!StaminaToggle.Value)
@@ -133,12 +133,12 @@ namespace ToggleSprint
             private static void Prefix()
             {
                 // An empty key setting registers no button, so the toggle can never fire.
-                if ((string)ToggleSprintKey.Value != "")
+                if (ToggleSprintKey.Value != "")
                 {
                     try
                     {
                         // The name must match a KeyCode member exactly, or Enum.Parse throws here.
-                        KeyCode keyCode = (KeyCode)Enum.Parse(typeof(KeyCode), (string)ToggleSprintKey.Value);
+                        KeyCode keyCode = Enum.Parse<KeyCode>(ToggleSprintKey.Value);
 
                         // Player.Start can run more than once; exceptions from registering the
                         // button are swallowed.
