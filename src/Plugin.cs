@@ -43,7 +43,7 @@ namespace ToggleSprint
             TimedToggle = Config.Bind("General", "TimedToggle", false, "If true use a timer to automaticly turn of sprint.");
             ToggleTime = Config.Bind("General", "ToggleTime", 5f, "Time in seconds to automaticly turn of sprint.");
             
-            new Harmony("Melrorix.ToggleSprint").PatchAll();
+            new Harmony(PluginInfo.PLUGIN_ID).PatchAll();
         }
 
         /// <summary>
