@@ -99,7 +99,7 @@ namespace ToggleSprint
             private static float toggleTimer = 0f;
             private static void Prefix(Player __instance)
             {
-                // Every nearby player runs Update; only the local one reads the key.
+                // Every nearby player runs Update; only the local one reads the key and runs the timer.
                 if (__instance != Player.m_localPlayer)
                     return;
                 if (ZInput.GetButtonDown("ToggleSprint"))
